@@ -93,8 +93,8 @@ public struct FormattedLocString : ILocString
         {
             // Plural forms are resolved first and gender forms second, and only then are args
             // substituted, so both steps work on placeholders that have not been filled in yet.
-            string txtFormat = Quavolia.Common.LocStringFormatting.GetPluralsTxtFormat(gameLanguage, System.Globalization.CultureInfo.CurrentCulture, localizedFormat.LocalizedText, args);
-            txtFormat = Quavolia.Common.LocStringFormatting.GetGenderTxtFormat(gameLanguage, txtFormat, args);
+            string txtFormat = Quavolia.Common.LocStringFormatting.LocStringFormatter.GetPluralsTxtFormat(gameLanguage, System.Globalization.CultureInfo.CurrentCulture, localizedFormat.LocalizedText, args);
+            txtFormat = Quavolia.Common.LocStringFormatting.LocStringFormatter.GetGenderTxtFormat(gameLanguage, txtFormat, args);
 
             return new FormattedLocString(string.Format(txtFormat, args), localizedFormat);
         }

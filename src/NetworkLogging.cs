@@ -5,7 +5,7 @@ using System.Net;
 using System.Text;
 using Quavolia.Common.Network;
 using Quavolia.Encoding;
-using CustomTypes;
+using static CustomTypes;
 
 using ExitGames.Client.Photon;
 using Quavolia.SotA.LoggingServer.Client;
@@ -462,7 +462,7 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 
 	void LoggingClientInterfaceBase.IOperationResponse.ConnectResponse(ErrorCode Result, string RedirectAddress)
 	{
-		if (Result != ErrorCode.OK)
+		if (Result != ErrorCode.Ok)
 		{
 			_log.Debug("NetworkLogging: ConnectResponse: " + Result);
 			return;

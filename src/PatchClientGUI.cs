@@ -12,6 +12,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using ZipUtils = ZipUtil;
+using Debug = UnityEngine.Debug;
 
 public class PatchClientGUI : MonoBehaviour
 {
@@ -252,6 +253,9 @@ public class PatchClientGUI : MonoBehaviour
 
 	private void Awake()
 	{
+		CustomTypes.Register();
+		m_networkLogging = new GameObject("NetworkLogging").AddComponent<NetworkLogging>();
+		GameLoggingManager.NetworkLogging = m_networkLogging;
 		EnsureWDIsWherePatcherIs();
 		Screen.SetResolution(kPatcherResolutionWidth, kPatcherResolutionHeight, false);
 		Application.targetFrameRate = kDefaultTargetFramerate;
@@ -709,7 +713,7 @@ public class PatchClientGUI : MonoBehaviour
 
 				yield return StartCoroutine(NetworkUtils.TestInternetConnectivity((testsSuccessful) =>
 				{
-					m_networkLogging = NetworkUtils.GetLogString(testsSuccessful);
+					m_networkLogging.LogEvent(NetworkUtils.GetLogString(testsSuccessful), LogType.Log);
 				}));
 
 				if (m_currentPatchStatus == PatchStatus.failed)
@@ -720,6 +724,8 @@ public class PatchClientGUI : MonoBehaviour
 
 					//try loading offline data. we'll still need to start one of those anyway.
 					yield return StartCoroutine(GetLatestVersionOffline(settingsDict));
+					if (m_currentPatchStatus == PatchStatus.failed)
+						break;
 					
 					m_currentPatchStatus = PatchStatus.getlatestversioninfo;
 					selfUpdating = true;
@@ -890,6 +896,7 @@ public class PatchClientGUI : MonoBehaviour
 					if (selfUpdating)
 					{
 						yield return StartCoroutine(DownloadPatchFile(settingsDict, offLine, false));
+						break;
 					}
 					else if (NeedsToUpdate(settingsDict))
 					{

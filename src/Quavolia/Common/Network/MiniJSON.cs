@@ -371,7 +371,7 @@ namespace Quavolia.Common.Network
                 {
                     name = string.Empty;
                 }
-                else if (nameBuilder.Length == 1 && char.IsDigit(nameBuilder[0]))
+                else if (nameBuilder.Length == 1 && nameBuilder[0] >= '0' && nameBuilder[0] <= '9')
                 {
                     // Single-digit keys map to shared strings without allocating, e.g. "7" gives
                     // _digits[7].
