@@ -7,7 +7,7 @@
 # Environment (all optional):
 #   LAUNCHER_INSTALL    install folder (default ./install); --reset lays it out anew
 #   PATCH_SERVER_PORT   port of the patch server on 127.0.0.1 (default 8645)
-#   PATCH_SERVER_ARGS   extra patch server options: --fail 503|text|nopatch|badpatch (how it misbehaves),
+#   PATCH_SERVER_ARGS   extra patch server options: --fail 503|text|nopatch|badpatch|badzip (how it misbehaves),
 #                       --rate KB/s (default 128, 0 = no limit), --asset-kb N (size of each version's new file), --versions N
 #   BUILD_TARGET        BuildTarget of the fresh install (default StandaloneLinux64; add "Patcher" for a launcher-only install)
 #   GAME_VERSION        game version installed in the fresh install (default 1; 0 = none); the server holds versions 1..3
@@ -32,7 +32,7 @@ game="$repo/stubs/Game/bin/Debug/net48/Game.exe"
 # build when an output is missing or older than a source file
 for project in Player PatchServer Game; do
 	output="$repo/stubs/$project/bin/Debug/net48/$project.exe"
-	if [ ! -f "$output" ] || [ -n "$(find "$repo/src" "$repo/stubs" -name '*.cs' -newer "$output" -not -path '*/obj/*' -print -quit)" ]; then
+	if [ ! -f "$output" ] || [ -n "$(find "$repo/src" "$repo/stubs" -name '*.cs' -newer "$output" -not -path '*/obj/*' -not -path '*/bin/*' -print -quit)" ]; then
 		dotnet build "$repo/stubs/$project/$project.csproj" -nologo -v q -clp:NoSummary >&2
 		touch "$output"
 	fi
@@ -70,6 +70,7 @@ if [ -n "$reset" ] || [ ! -f "$install/$launcherName.exe" ]; then
 	mkdir -p "$install/home" "$install/${launcherName}_Data"
 	cp "$player"/*.dll "$install/"
 	cp "$player/Player.exe" "$install/$launcherName.exe"
+	cp "$player/Player.exe.config" "$install/$launcherName.exe.config"
 	if [ -d "$repo/src/Resources" ]; then
 		cp -r "$repo/src/Resources" "$install/${launcherName}_Data/"
 	fi
@@ -103,3 +104,7 @@ pidFile="$HOME/.SotALauncher.pid"
 	fi
 	exec mono "$install/$launcherName.exe" "$@"
 )
+# a launcher that updated itself has started its new build: keep the patch server for it until it ends
+while pgrep -f "$install/$launcherName." > /dev/null; do
+	sleep 1
+done

@@ -693,7 +693,7 @@ public class PatchClientGUI : MonoBehaviour
 				}
 				else
 				{
-					m_headlineText = m_headlineText.Concat(new NotLocalizedString(GetGameVersion()));
+					m_headlineText = m_headlineText.Concat(new NotLocalizedString(settingsDict["thisVersion"]));
 				}
 
 				yield return StartCoroutine(GetLatestVersion(settingsDict));
@@ -771,7 +771,7 @@ public class PatchClientGUI : MonoBehaviour
 						for (int i = 0; i < entries.Length; i++)
 						{
 							entries[i] = entries[i].Replace('\\', '/');
-							if (!entries[i].EndsWith("/"))
+							if (Directory.Exists(entries[i]) && !entries[i].EndsWith("/"))
 							{
 								entries[i] += '/';
 							}
@@ -779,7 +779,7 @@ public class PatchClientGUI : MonoBehaviour
 							string src = Path.Combine(patchTMPDir, pathFragment);
 							string dest = Path.Combine(launcherRootFolder, pathFragment);
 
-							EnsureFolders(dest);
+							EnsureFolders(dest.TrimEnd('/'));
 
 							Directory.Move(src, dest);
 						}
@@ -789,11 +789,11 @@ public class PatchClientGUI : MonoBehaviour
 							SymlinkChromium();
 						}
 
-						string[] patcherPaths = Directory.GetFiles(PatchClientTMPFolder(), kPatcherName + "*", SearchOption.TopDirectoryOnly);
+						string[] patcherPaths = Directory.GetFiles(launcherRootFolder, kPatcherName + "*", SearchOption.TopDirectoryOnly);
 						if (patcherPaths.Length == 1)
 						{
 							// Start newer patcher with hack temp patch folder as argument
-							StartMainPatchClient(patcherPaths[0]);
+							StartMainPatchClient(launcherRootFolder);
 						}
 						else
 						{
@@ -906,6 +906,8 @@ public class PatchClientGUI : MonoBehaviour
 							break;
 						}
 						yield return StartCoroutine(InstallPatch(settingsDict));
+						if (m_currentPatchStatus == PatchStatus.failed)
+							break;
 					}
 					else
 					{

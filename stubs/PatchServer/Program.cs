@@ -215,6 +215,10 @@ public class PatchServer
 				if (parts[0] == m_gameTarget && to <= Versions.Latest && from < to)
 				{
 					payload = Versions.MakePatch(from, to, m_fail == "badpatch");
+					if (m_fail == "badzip")
+					{
+						Array.Resize(ref payload, payload.Length / 2);
+					}
 				}
 				else if (parts[0] == m_gameTarget + "Patcher" && m_launcherExe != null && to == m_launcherVersion)
 				{
