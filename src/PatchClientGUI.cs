@@ -2098,8 +2098,8 @@ public class PatchClientGUI : MonoBehaviour
 		}
 		if (m_xDeltaProcess != null)
 		{
-			m_xDeltaProcess.EnableRaisingEvents = true;
 			m_xDeltaProcess.Exited += new System.EventHandler(process_Exited);
+			m_xDeltaProcess.EnableRaisingEvents = true;
 			while (m_xDeltaRunning || !m_xDeltaProcess.HasExited)
 			{
 				// We need to synch the wait with the end of the Unity frame due to potential issue with SendMessage calls made inside the process exit handler

@@ -12,16 +12,14 @@ public class GameVersions
 {
 	private string m_gameName;
 	private string m_gameExe;
-	private string m_xdelta;
 	private int m_assetKB;
 
-	public GameVersions(string gameName, string gameExe, int latest, string xdelta, int assetKB)
+	public GameVersions(string gameName, string gameExe, int latest, int assetKB)
 	{
 		m_assetKB = assetKB;
 		m_gameName = gameName;
 		m_gameExe = gameExe;
 		Latest = latest;
-		m_xdelta = xdelta;
 	}
 
 	public int Latest { get; private set; }
@@ -169,7 +167,7 @@ public class GameVersions
 			string deltaFile = Path.Combine(folder, "delta");
 			File.WriteAllBytes(oldFile, oldBytes);
 			File.WriteAllBytes(newFile, newBytes);
-			ProcessStartInfo start = new ProcessStartInfo(m_xdelta, "-e -f -s \"" + oldFile + "\" \"" + newFile + "\" \"" + deltaFile + "\"");
+			ProcessStartInfo start = new ProcessStartInfo("xdelta3", "-e -f -s \"" + oldFile + "\" \"" + newFile + "\" \"" + deltaFile + "\"");
 			start.UseShellExecute = false;
 			start.RedirectStandardError = true;
 			using (Process process = Process.Start(start))

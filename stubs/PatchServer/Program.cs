@@ -59,9 +59,8 @@ public class PatchServer
 		int versions = options.TryGetValue("versions", out value) ? int.Parse(value) : 3;
 		string gameName = options.TryGetValue("game-name", out value) ? value : "Game";
 		string gameExe = options.TryGetValue("game-exe", out value) ? value : null;
-		string xdelta = options.TryGetValue("xdelta", out value) ? value : "xdelta3";
 		int assetKB = options.TryGetValue("asset-kb", out value) ? int.Parse(value) : 160;
-		Versions = new GameVersions(gameName, gameExe, versions, xdelta, assetKB);
+		Versions = new GameVersions(gameName, gameExe, versions, assetKB);
 	}
 
 	public string BaseUrl { get; private set; }

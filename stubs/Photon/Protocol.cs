@@ -1,6 +1,5 @@
 // Stands in for the Photon client library's binary protocol: how messages and their parameters are written to and read from the wire.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -22,34 +21,18 @@ namespace ExitGames.Client.Photon
 		public const byte kEvent = (byte)'e';
 
 		private const byte kNull = (byte)'*';
-		private const byte kObject = (byte)'z';
 		private const byte kBool = (byte)'o';
-		private const byte kByte = (byte)'b';
 		private const byte kShort = (byte)'k';
 		private const byte kInt = (byte)'i';
-		private const byte kLong = (byte)'l';
-		private const byte kFloat = (byte)'f';
-		private const byte kDouble = (byte)'d';
 		private const byte kString = (byte)'s';
-		private const byte kByteArray = (byte)'x';
-		private const byte kHashtable = (byte)'h';
-		private const byte kArray = (byte)'y';
-		private const byte kDictionary = (byte)'D';
 		private const byte kCustom = (byte)'c';
 
 		private static readonly Dictionary<Type, byte> s_plainCodes = new Dictionary<Type, byte>
 		{
-			{ typeof(object), kObject },
 			{ typeof(bool), kBool },
-			{ typeof(byte), kByte },
 			{ typeof(short), kShort },
 			{ typeof(int), kInt },
-			{ typeof(long), kLong },
-			{ typeof(float), kFloat },
-			{ typeof(double), kDouble },
 			{ typeof(string), kString },
-			{ typeof(byte[]), kByteArray },
-			{ typeof(Hashtable), kHashtable },
 		};
 		private static readonly Dictionary<byte, Type> s_plainTypes = new Dictionary<byte, Type>();
 
@@ -173,18 +156,6 @@ namespace ExitGames.Client.Photon
 				stream.WriteByte(kCustom);
 				stream.WriteByte(custom.Code);
 			}
-			else if (type.IsArray && type.GetArrayRank() == 1)
-			{
-				stream.WriteByte(kArray);
-				WriteType(stream, type.GetElementType());
-			}
-			else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
-			{
-				stream.WriteByte(kDictionary);
-				Type[] arguments = type.GetGenericArguments();
-				WriteType(stream, arguments[0]);
-				WriteType(stream, arguments[1]);
-			}
 			else
 			{
 				throw new InvalidDataException("Cannot serialize type " + type + ": not registered with PhotonPeer.RegisterType");
@@ -193,14 +164,9 @@ namespace ExitGames.Client.Photon
 
 		private static void WriteValue(StreamBuffer stream, Type type, object value)
 		{
-			CustomType custom;
 			if (value is bool)
 			{
 				stream.WriteByte((bool)value ? (byte)1 : (byte)0);
-			}
-			else if (value is byte)
-			{
-				stream.WriteByte((byte)value);
 			}
 			else if (value is short)
 			{
@@ -210,32 +176,15 @@ namespace ExitGames.Client.Photon
 			{
 				WriteBytes(stream, BitConverter.GetBytes((int)value));
 			}
-			else if (value is long)
-			{
-				WriteBytes(stream, BitConverter.GetBytes((long)value));
-			}
-			else if (value is float)
-			{
-				WriteBytes(stream, BitConverter.GetBytes((float)value));
-			}
-			else if (value is double)
-			{
-				WriteBytes(stream, BitConverter.GetBytes((double)value));
-			}
 			else if (value is string)
 			{
 				byte[] bytes = Encoding.UTF8.GetBytes((string)value);
 				WriteBytes(stream, BitConverter.GetBytes(bytes.Length));
 				WriteBytes(stream, bytes);
 			}
-			else if (value is byte[])
+			else
 			{
-				byte[] bytes = (byte[])value;
-				WriteBytes(stream, BitConverter.GetBytes(bytes.Length));
-				WriteBytes(stream, bytes);
-			}
-			else if ((custom = FindCustom(type)) != null)
-			{
+				CustomType custom = FindCustom(type);
 				// The length goes in front of the data, so it is filled in once the serializer is done.
 				long lengthPosition = stream.Position;
 				WriteBytes(stream, new byte[2]);
@@ -244,25 +193,6 @@ namespace ExitGames.Client.Photon
 				stream.Position = lengthPosition;
 				WriteBytes(stream, BitConverter.GetBytes(length));
 				stream.Position = end;
-			}
-			else if (value is Array)
-			{
-				var array = (Array)value;
-				WriteBytes(stream, BitConverter.GetBytes(array.Length));
-				foreach (object item in array)
-				{
-					Write(stream, item);
-				}
-			}
-			else
-			{
-				var dictionary = (IDictionary)value;
-				WriteBytes(stream, BitConverter.GetBytes(dictionary.Count));
-				foreach (DictionaryEntry entry in dictionary)
-				{
-					Write(stream, entry.Key);
-					Write(stream, entry.Value);
-				}
 			}
 		}
 
@@ -286,31 +216,18 @@ namespace ExitGames.Client.Photon
 			{
 				return type;
 			}
-			switch (code)
+			if (code == kCustom)
 			{
-			case kCustom:
 				return FindCustom(ReadByte(stream)).Type;
-			case kArray:
-				return ReadType(stream).MakeArrayType();
-			case kDictionary:
-				Type keyType = ReadType(stream);
-				Type valueType = ReadType(stream);
-				return typeof(Dictionary<,>).MakeGenericType(keyType, valueType);
-			default:
-				throw new InvalidDataException("Unknown type code " + code);
 			}
+			throw new InvalidDataException("Unknown type code " + code);
 		}
 
 		private static object ReadValue(StreamBuffer stream, Type type)
 		{
-			CustomType custom;
 			if (type == typeof(bool))
 			{
 				return ReadByte(stream) != 0;
-			}
-			if (type == typeof(byte))
-			{
-				return ReadByte(stream);
 			}
 			if (type == typeof(short))
 			{
@@ -320,54 +237,17 @@ namespace ExitGames.Client.Photon
 			{
 				return BitConverter.ToInt32(ReadBytes(stream, 4), 0);
 			}
-			if (type == typeof(long))
-			{
-				return BitConverter.ToInt64(ReadBytes(stream, 8), 0);
-			}
-			if (type == typeof(float))
-			{
-				return BitConverter.ToSingle(ReadBytes(stream, 4), 0);
-			}
-			if (type == typeof(double))
-			{
-				return BitConverter.ToDouble(ReadBytes(stream, 8), 0);
-			}
 			if (type == typeof(string))
 			{
 				int length = BitConverter.ToInt32(ReadBytes(stream, 4), 0);
 				return Encoding.UTF8.GetString(ReadBytes(stream, length));
 			}
-			if (type == typeof(byte[]))
-			{
-				int length = BitConverter.ToInt32(ReadBytes(stream, 4), 0);
-				return ReadBytes(stream, length);
-			}
-			if ((custom = FindCustom(type)) != null)
-			{
-				short length = BitConverter.ToInt16(ReadBytes(stream, 2), 0);
-				long start = stream.Position;
-				object value = custom.Deserialize(stream, length);
-				stream.Position = start + length;
-				return value;
-			}
-			if (type.IsArray)
-			{
-				int count = BitConverter.ToInt32(ReadBytes(stream, 4), 0);
-				Array array = Array.CreateInstance(type.GetElementType(), count);
-				for (int i = 0; i < count; i++)
-				{
-					array.SetValue(Read(stream), i);
-				}
-				return array;
-			}
-			var dictionary = (IDictionary)Activator.CreateInstance(type);
-			int entries = BitConverter.ToInt32(ReadBytes(stream, 4), 0);
-			for (int i = 0; i < entries; i++)
-			{
-				object key = Read(stream);
-				dictionary[key] = Read(stream);
-			}
-			return dictionary;
+			CustomType custom = FindCustom(type);
+			short customLength = BitConverter.ToInt16(ReadBytes(stream, 2), 0);
+			long start = stream.Position;
+			object value = custom.Deserialize(stream, customLength);
+			stream.Position = start + customLength;
+			return value;
 		}
 
 		private static void WriteBytes(StreamBuffer stream, byte[] bytes)

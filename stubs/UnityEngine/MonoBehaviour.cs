@@ -42,11 +42,6 @@ namespace UnityEngine
 			}
 			Player.AddInvoke(this, methodName, time, repeatRate);
 		}
-
-		public void CancelInvoke()
-		{
-			Player.CancelInvoke(this);
-		}
 	}
 
 	public class ScriptableObject : Object

@@ -8,7 +8,6 @@ namespace UnityEngine
 		private readonly int m_instanceId;
 		private string m_name = string.Empty;
 		internal bool m_destroyed;
-		internal bool m_destroyPending;
 
 		public Object()
 		{
@@ -87,21 +86,6 @@ namespace UnityEngine
 				return rhsNull;
 			}
 			return ReferenceEquals(lhs, rhs);
-		}
-
-		/// <summary>Destroys the object at the end of the current frame (or after t seconds).</summary>
-		public static void Destroy(Object obj, float t)
-		{
-			if ((object)obj == null || obj.m_destroyed)
-			{
-				return;
-			}
-			Player.ScheduleDestroy(obj, t);
-		}
-
-		public static void Destroy(Object obj)
-		{
-			Destroy(obj, 0f);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity player's host side: the player loop (messages, coroutines, Invoke, Destroy, Quit) on one thread.
+// Stand-in for the Unity player's host side: the player loop (messages, coroutines, Invoke, Quit) on one thread.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ namespace UnityEngine
 	/// Runs the scene as the Unity player does. Everything happens on the thread that calls RunFrame, Run or
 	/// RunUntil (the player thread); only Post and Debug may be called from other threads. A frame: posted
 	/// actions, Start (before a component's first Update), Update, Invoke timers, coroutines waiting a frame
-	/// or for seconds, LateUpdate, coroutines waiting for the end of the frame, Destroy, a requested Quit,
+	/// or for seconds, coroutines waiting for the end of the frame, a requested Quit,
 	/// then FrameEnded. Awake and OnEnable run when a component is added to an active object or its object
 	/// becomes active; OnDisable when it is disabled or deactivated.
 	/// </summary>
@@ -37,12 +37,6 @@ namespace UnityEngine
 			public bool Cancelled;
 		}
 
-		private class PendingDestroy
-		{
-			public Object Target;
-			public float Time;
-		}
-
 		private class PendingLog
 		{
 			public string Condition;
@@ -56,7 +50,6 @@ namespace UnityEngine
 		private static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		private static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		private static readonly List<InvokeTimer> s_invokes = new List<InvokeTimer>();
-		private static readonly List<PendingDestroy> s_destroys = new List<PendingDestroy>();
 		private static readonly Queue<Action> s_posted = new Queue<Action>();
 		private static readonly Queue<PendingLog> s_pendingLogs = new Queue<PendingLog>();
 		private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
@@ -178,15 +171,7 @@ namespace UnityEngine
 				}
 				RunInvokes();
 				ResumeCoroutines(false);
-				foreach (MonoBehaviour behaviour in s_behaviours.ToArray())
-				{
-					if (behaviour.m_started && behaviour.isActiveAndEnabled)
-					{
-						SendMessageTo(behaviour, "LateUpdate");
-					}
-				}
 				ResumeCoroutines(true);
-				RunDestroys();
 				if (s_quitRequested)
 				{
 					DoQuit();
@@ -233,7 +218,6 @@ namespace UnityEngine
 			s_behaviours.Clear();
 			s_coroutines.Clear();
 			s_invokes.Clear();
-			s_destroys.Clear();
 			lock (s_posted)
 			{
 				s_posted.Clear();
@@ -703,31 +687,6 @@ namespace UnityEngine
 		#endregion
 
 		#region Destroy
-
-		internal static void ScheduleDestroy(Object target, float delay)
-		{
-			if (target.m_destroyPending)
-			{
-				return;
-			}
-			target.m_destroyPending = true;
-			PendingDestroy pending = new PendingDestroy();
-			pending.Target = target;
-			pending.Time = Time.time + Math.Max(0f, delay);
-			s_destroys.Add(pending);
-		}
-
-		private static void RunDestroys()
-		{
-			foreach (PendingDestroy pending in s_destroys.ToArray())
-			{
-				if (pending.Time <= Time.time)
-				{
-					s_destroys.Remove(pending);
-					DestroyNow(pending.Target);
-				}
-			}
-		}
 
 		internal static void DestroyNow(Object target)
 		{

@@ -11,12 +11,9 @@ namespace UnityEngine
 
 		internal Transform()
 		{
-			localScale = Vector3.one;
 		}
 
 		public Vector3 localPosition { get; set; }
-
-		public Vector3 localScale { get; set; }
 
 		public Vector3 position
 		{
@@ -26,7 +23,7 @@ namespace UnityEngine
 				{
 					return localPosition;
 				}
-				return m_parent.position + Vector3.Scale(m_parent.lossyScale, localPosition);
+				return m_parent.position + localPosition;
 			}
 			set
 			{
@@ -35,15 +32,8 @@ namespace UnityEngine
 					localPosition = value;
 					return;
 				}
-				Vector3 scale = m_parent.lossyScale;
-				Vector3 offset = value - m_parent.position;
-				localPosition = new Vector3(Divide(offset.x, scale.x), Divide(offset.y, scale.y), Divide(offset.z, scale.z));
+				localPosition = value - m_parent.position;
 			}
-		}
-
-		public Vector3 lossyScale
-		{
-			get { return (object)m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); }
 		}
 
 		public Transform parent
@@ -102,11 +92,6 @@ namespace UnityEngine
 				position = worldPosition;
 			}
 			Player.OnHierarchyActiveChanged(gameObject, wasActive);
-		}
-
-		private static float Divide(float value, float scale)
-		{
-			return scale == 0f ? 0f : value / scale;
 		}
 	}
 }

@@ -51,7 +51,7 @@ namespace UnityEngine
 		{
 		}
 
-		public WWW(string url, byte[] postData)
+		private WWW(string url, byte[] postData)
 		{
 			m_url = url;
 			m_postData = postData;

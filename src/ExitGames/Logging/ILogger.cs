@@ -12,13 +12,10 @@ namespace ExitGames.Logging
         bool IsErrorEnabled { get; }
 
         void Debug(object message);
-        void Debug(object message, Exception exception);
         void DebugFormat(string format, params object[] args);
         void DebugFormat(IFormatProvider provider, string format, params object[] args);
-        void InfoFormat(string format, params object[] args);
 
         void Warn(object message);
-        void Warn(object message, Exception exception);
         void WarnFormat(string format, params object[] args);
         void WarnFormat(IFormatProvider provider, string format, params object[] args);
 
