@@ -1,16 +1,18 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using ExitGames.Logging;
 using Quavolia;
+using Quavolia.Common;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job B9: TrackedCoroutine and CooperativeThread run on the engine's coroutines. Every test starts
-/// from Player.Reset().
+/// Job B9: TrackedCoroutine and CooperativeThread on the engine's coroutines, ObjCache,
+/// DiacriticStringComparer, PortDebug and UnityLogger. Every test starts from Player.Reset().
 /// </summary>
 [Collection("Player")]
-public class CoroutineTests
+public class HelperTests
 {
 	public static readonly List<string> Log = new List<string>();
 
@@ -24,7 +26,7 @@ public class CoroutineTests
 		return Log.FindAll(e => Array.IndexOf(noise, e.Split(' ')[0]) < 0);
 	}
 
-	public CoroutineTests()
+	public HelperTests()
 	{
 		Player.Reset();
 		Log.Clear();
@@ -67,6 +69,58 @@ public class CoroutineTests
 		frame.Terminate = true;
 		Assert.True(Player.RunUntil(() => thread.TopFrame == null, 5));
 		Assert.Equal(new[] { "d begins", "d child", "ChildComplete", "destroyed" }, Without("Update"));
+	}
+
+	[Fact]
+	public void ObjCacheHandsBackPooledObjectsUpToItsSize()
+	{
+		ObjCache<object> cache = new ObjCache<object>(1);
+		Assert.Null(cache.GetObject());
+		object first = new object();
+		cache.AddObject(first);
+		cache.AddObject(new object());
+		Assert.Same(first, cache.GetObject());
+		Assert.Null(cache.GetObject());
+	}
+
+	[Fact]
+	public void DiacriticComparerMatchesAccentedAndCasedText()
+	{
+		DiacriticStringComparer exact = new DiacriticStringComparer();
+		DiacriticStringComparer anyCase = new DiacriticStringComparer(true);
+		Assert.True(exact.Equals("Crème", "Creme"));
+		Assert.False(exact.Equals("Crème", "creme"));
+		Assert.True(anyCase.Equals("Crème", "CREME"));
+		Assert.Equal(exact.GetHashCode("Crème"), exact.GetHashCode("Creme"));
+		Assert.True(anyCase.Compare("abc", "Abd") < 0);
+		Assert.True(exact.Compare("ab", "abc") < 0);
+		Assert.Equal("Creme brulee", DiacriticStringComparer.RemoveDiacritics("Crème brûlée"));
+		Assert.True(DiacriticStringComparer.ContainsIgnoringDiacriticsAndCase("Crème Brûlée", "BRULEE"));
+		Assert.False(DiacriticStringComparer.ContainsIgnoringDiacriticsAndCase("Brûl", "brulee"));
+		Assert.Equal(0, DiacriticStringComparer.CompareIgnoringDiacriticsAndCaseSubset("Crèmes", "CREMA", 4));
+		Assert.True(DiacriticStringComparer.CompareIgnoringDiacriticsAndCaseSubset("Cre", "CREMA", 4) < 0);
+	}
+
+	[Fact]
+	public void PortDebugWritesThroughItsLoggerByLevel()
+	{
+		List<string> seen = new List<string>();
+		Application.LogCallback hook = (condition, stackTrace, type) => seen.Add(type + " " + condition);
+		Application.logMessageReceived += hook;
+		try
+		{
+			PortDebug.LogWarningFormat("{0} left", 3);
+			PortDebug.LogError("stop");
+			UnityLogger logger = (UnityLogger)LogManager.GetCurrentClassLogger();
+			logger.IsWarnEnabled = false;
+			logger.Warn("hidden");
+			logger.Error("shown");
+		}
+		finally
+		{
+			Application.logMessageReceived -= hook;
+		}
+		Assert.Equal(new[] { "Warning 3 left", "Error stop", "Error shown" }, seen);
 	}
 
 	private static IEnumerator Routine(string name)
