@@ -234,7 +234,7 @@ namespace MonoTorrent
 			stream.Write(payload, 0, payload.Length);
 		}
 
-		private static byte[] ReadExactly(Stream stream, int length)
+		internal static byte[] ReadExactly(Stream stream, int length)
 		{
 			byte[] buffer = new byte[length];
 			int total = 0;

@@ -90,13 +90,13 @@ namespace MonoTorrent
 			{
 				return null;
 			}
-			byte[] block = new byte[length];
+			byte[] block;
 			lock (m_fileLock)
 			{
 				using (FileStream stream = new FileStream(SavePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 				{
 					stream.Position = Torrent.PieceOffset(piece) + begin;
-					ReadFully(stream, block, length);
+					block = ClientEngine.ReadExactly(stream, length);
 				}
 			}
 			return block;
@@ -139,8 +139,7 @@ namespace MonoTorrent
 			{
 				for (int piece = 0; piece < Torrent.PieceCount; piece++)
 				{
-					byte[] data = new byte[Torrent.PieceSize(piece)];
-					ReadFully(stream, data, data.Length);
+					byte[] data = ClientEngine.ReadExactly(stream, Torrent.PieceSize(piece));
 					if (SameBytes(sha1.ComputeHash(data), Torrent.PieceHashes[piece]))
 					{
 						SetHave(piece);
@@ -255,20 +254,6 @@ namespace MonoTorrent
 			{
 				m_havePieces[piece] = true;
 				Interlocked.Increment(ref m_haveCount);
-			}
-		}
-
-		private static void ReadFully(Stream stream, byte[] buffer, int length)
-		{
-			int total = 0;
-			while (total < length)
-			{
-				int read = stream.Read(buffer, total, length - total);
-				if (read <= 0)
-				{
-					throw new EndOfStreamException();
-				}
-				total += read;
 			}
 		}
 
