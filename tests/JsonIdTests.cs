@@ -57,9 +57,11 @@ public class JsonIdTests
     public void MiniJsonValueForms()
     {
         // Exponents go through double.Parse; escapes decode; an Int64 outside Int32 comes back as text.
-        var bag = new JSONPropertyBag("{\"e\":1.5e2,\"neg\":-0.05,\"u\":\"\\u00e9\\t\",\"7\":1,\"\u0663\":2}");
+        var bag = new JSONPropertyBag("{\"e\":1.5e2,\"neg\":-0.05,\"pi\":3.14159265358979,\"lat\":48.8566140001,\"u\":\"\\u00e9\\t\",\"7\":1,\"\u0663\":2}");
         Assert.Equal(150.0, bag["e"]);
         Assert.Equal(-0.05, bag["neg"]);
+        Assert.Equal(3.14159265358979, bag["pi"]);
+        Assert.Equal(48.8566140001, bag["lat"]);
         Assert.Equal("\u00e9\t", bag["u"]);
         Assert.Equal(2.0, bag["\u0663"]);
 

@@ -707,7 +707,7 @@ namespace Quavolia.Common.Network
             bool isNegative = false;
             // Stays zero until a '.' is seen. After that it is multiplied by ten for each digit,
             // which gives the divisor for the fraction.
-            int divideAmount = 0;
+            double divideAmount = 0;
 
             for (lastIndex = index; lastIndex < json.Length; lastIndex++)
             {
