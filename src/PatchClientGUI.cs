@@ -1379,7 +1379,7 @@ public class PatchClientGUI : MonoBehaviour
 		Debug.Log("GetLatestVersion=" + www.text);
 		string error = www.text;
 		// responses that don't start with '|' (e.g. HTML error pages) are rejected
-		if (error.Substring(0, 1) != "|")
+		if (!error.StartsWith("|"))
 		{
 			SetError(new LocString(new LocId("c6a0ab15"), "Unable to connect to update server."));
 			yield break;
@@ -1507,7 +1507,7 @@ public class PatchClientGUI : MonoBehaviour
 		TimeSpan timeDelta = webdownloadCheck - m_timeBytesLastUpdated;
 		if (timeDelta.TotalMilliseconds > kNetworkStatsUpdateDelay)
 		{
-			m_webClientDLSpeedBytesSecond = (bytesDelta) / (1000d / timeDelta.TotalMilliseconds);
+			m_webClientDLSpeedBytesSecond = (bytesDelta) / (timeDelta.TotalMilliseconds / 1000d);
 			m_downloadProgressPercent = e.ProgressPercentage / 100f;
 			CurrentProgressPercent = m_downloadProgressPercent * kDownloadMaxProgress;
 			m_bytesDownloadedLastUpdate = e.BytesReceived;
@@ -1600,8 +1600,14 @@ public class PatchClientGUI : MonoBehaviour
 
 			m_bytesDownloadedLastUpdate = 0;
 			m_timeBytesLastUpdated = DateTime.Now;
+			m_downloadErrorString = null;
 
 			ServicePointManager.ServerCertificateValidationCallback += (object o, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) => {
+				// only chain errors may be passed by the whitelist below; a host name mismatch is refused
+				if ((errors & ~SslPolicyErrors.RemoteCertificateChainErrors) != SslPolicyErrors.None)
+				{
+					return false;
+				}
 				X509Chain newChain = new X509Chain();
 				string whitelistPath = GetCurrentDirectory() + "/" + m_settingsFilePath.Replace(kPatcherSettingsFile, string.Empty) + "Certs/";
 				string[] entries = Directory.GetFileSystemEntries(whitelistPath, "*.cer");
@@ -2162,7 +2168,10 @@ public class PatchClientGUI : MonoBehaviour
 			SetError(FormattedLocString.Format(new LocString(new LocId("4ae6e6ac"), "Problem applying patch: {0}", "{0} = error message"), e.ToString()));
 			brk = true;
 		}
-		yield return StartCoroutine(ExecuteExternal("XDelta", startInfo));
+		if (!brk)
+		{
+			yield return StartCoroutine(ExecuteExternal("XDelta", startInfo));
+		}
 		if (m_currentPatchStatus == PatchStatus.failed)
 		{
 			brk = true;

@@ -187,7 +187,7 @@ public class LauncherTests : IDisposable
 		run.Quit();
 		Assert.True(File.Exists(dataFile));
 
-		string[] cases = { "503", "Patch server is undergoing maintenance", "text", "Unable to connect to update server.", "badpatch", "Invalid patch data, unknown action: \\[X", "badzip", "Couldn't unzip the latest update", "nopatch", "No patch available for your system" };
+		string[] cases = { "text", "Unable to connect to update server.", "badpatch", "Invalid patch data, unknown action: \\[X", "badzip", "Couldn't unzip the latest update", "nopatch", "No patch available for your system", "503", "Patch server is undergoing maintenance" };
 		for (int i = 0; i < cases.Length; i += 2)
 		{
 			run = Start(Server("--fail", cases[i]), "install", "--reset");
@@ -196,6 +196,18 @@ public class LauncherTests : IDisposable
 			run.Quit();
 			Assert.Equal(cases[i] != "nopatch", File.Exists(dataFile));
 		}
+
+		// on the version 1 install left by the 503 case: a folder in the way of the download, then Retry once it is gone
+		File.WriteAllText(Settings(install), settings.Replace("thisVersion=3", "thisVersion=1"));
+		string inTheWay = Path.Combine(install, "home/.SotA.GameTMP/Downloads/StandaloneLinux64_1_3.torrent");
+		Directory.CreateDirectory(inTheWay);
+		run = Start(good, "install");
+		run.WaitFor("SetError: Could not write to path: ");
+		run.WaitFor(@"\[RetryButton\]");
+		Directory.Delete(inTheWay);
+		run.Send("click RetryButton");
+		run.WaitFor(@"Step 6/6");
+		run.Quit();
 	}
 
 	[Fact]
