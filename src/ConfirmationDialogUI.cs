@@ -121,13 +121,13 @@ public class ConfirmationDialogUI : DialogUI
 
 	protected virtual void OnDisable()
 	{
-        // Unity's overloaded bool check skips unsubscribing from a destroyed button object.
-        if (this.confirmButton.gameObject)
+        // Unity's overloaded bool check skips unsubscribing from a destroyed button.
+        if (this.confirmButton)
         {
 			UIEventListener.Get(this.confirmButton.gameObject).onClick -= OnConfirmClicked;
 		}
 
-       if (this.cancelButton.gameObject)
+       if (this.cancelButton)
         {
 			UIEventListener.Get(this.cancelButton.gameObject).onClick -= OnCancelClicked;
 		}
@@ -201,8 +201,9 @@ public class ConfirmationDialogUI : DialogUI
             callback();
         }
 
-		// Unlike Confirm, this hides even if a handler showed the dialog again.
-		if(this.closeOnSubmitOrCancel)
+		// As in Confirm, a handler may show the dialog again, which clears m_resolved; then the
+		// dialog stays open.
+		if(this.closeOnSubmitOrCancel && this.m_resolved)
 		{
 			this.Hide ();
 		}

@@ -18,7 +18,7 @@ public struct FormattedLocString : ILocString
     /// </summary>
     private readonly ILocString Source;
 
-    private static float _lastExceptionLoggedTime = 0f;
+    private static float _lastExceptionLoggedTime = float.NegativeInfinity;
 
     public FormattedLocString(string Text, ILocString Source)
     {

@@ -39,13 +39,13 @@ public class LanguageManager
     {
         get
         {
-            // Creating the instance lazily loads resources once. LoadResources throws if the
-            // databases already exist, so a constructor that loaded them first must not be reached
-            // through this path.
+            // Creating the instance lazily loads resources once. Outside play mode the constructor
+            // has loaded them already, and LoadResources throws if the databases already exist.
             if (m_instance == null)
             {
                 m_instance = new LanguageManager();
-                m_instance.LoadResources();
+                if (Application.isPlaying)
+                    m_instance.LoadResources();
             }
             return m_instance;
         }

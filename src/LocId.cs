@@ -51,7 +51,7 @@ public struct LocId
     /// <returns>True if this LocId and obj are the same Id.</returns>
     public override bool Equals(Object obj)
     {
-        // Throws when obj is null or not a LocId, because the unboxing cast does not check first.
+        if (!(obj is LocId)) return false;
         LocId other = (LocId)obj;
         return Id == other.Id;
     }

@@ -74,7 +74,7 @@ public struct LocString : ILocString
     /// <returns>true if both LocStrings are the same</returns>
     public override bool Equals(Object obj)
     {
-        // Throws on null or on any type other than LocString.
+        if (!(obj is LocString)) return false;
         LocString other = (LocString)obj;
         return this == other;
     }
@@ -284,8 +284,9 @@ public class NameWithGenderString : ILocString, IGender
     public override bool Equals(Object obj)
     {
         // Equality compares name and gender, but the hash uses only the name. That is consistent,
-        // since equal objects share a name. A null or mismatched obj throws.
-        NameWithGenderString other = (NameWithGenderString)obj;
+        // since equal objects share a name. A null or mismatched obj is not equal.
+        NameWithGenderString other = obj as NameWithGenderString;
+        if (other == null) return false;
         return Name == other.Name && Gender == other.Gender;
     }
 
@@ -364,7 +365,7 @@ public struct UserContentString : ILocString
     /// <returns>True if user content string is the same</returns>
     public override bool Equals(Object obj)
     {
-        // Unboxing throws for null or other types, as in the other string structs here.
+        if (!(obj is UserContentString)) return false;
         UserContentString other = (UserContentString)obj;
         return Text == other.Text;
     }
@@ -438,6 +439,7 @@ public struct NotLocalizedString : ILocString
 
     public override bool Equals(Object obj)
     {
+        if (!(obj is NotLocalizedString)) return false;
         NotLocalizedString other = (NotLocalizedString)obj;
         return Text == other.Text;
     }
@@ -504,6 +506,7 @@ public struct NeedsLocalizationString : ILocString
 
     public override bool Equals(Object obj)
     {
+        if (!(obj is NeedsLocalizationString)) return false;
         NeedsLocalizationString other = (NeedsLocalizationString)obj;
         return Text == other.Text;
     }
@@ -560,9 +563,8 @@ public class LoadedFromAssetString : ILocString
 
     public override bool Equals(Object obj)
     {
-        // A cast failure throws InvalidCastException, and a null obj throws NullReferenceException
-        // when Text is read.
-        LoadedFromAssetString other = (LoadedFromAssetString)obj;
+        LoadedFromAssetString other = obj as LoadedFromAssetString;
+        if (other == null) return false;
         return Text == other.Text;
     }
 

@@ -123,7 +123,7 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 				condition = condition + " " + stackTrace;
 			}
 			// Joins the stack trace onto one line, so one report stays one entry on the server.
-			condition = condition.Replace("\r\n", "\t");
+			condition = condition.Replace("\r\n", "\t").Replace("\n", "\t");
 			// Only an immediate repeat is dropped; A, B, A still sends three entries.
 			if (condition == _prevCondition)
 			{
@@ -204,6 +204,7 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 
 	protected void OnDestroy()
 	{
+		Application.logMessageReceived -= LogCallbackThreaded;
 		if (_peer != null && _peer.PeerState != PeerStateValue.Disconnected)
 		{
 			_peer.StopThread();
@@ -399,11 +400,11 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 	{
         PortMessage.CacheContext cacheContext = PortMessage.CacheContextCache.GetObject() ?? new PortMessage.CacheContext();
         PortMessage portMessage = cacheContext.AllocPortMessage().CreateFrom(operationResponse);
-		// This early return skips cacheContext.ReturnToCache.
 		if (operationResponse.ReturnCode != 0)
 		{
 			string message = string.Format("Received error response \"{0}\" for message={1}", operationResponse.DebugMessage, portMessage);
 			_log.Warn(message);
+			cacheContext.ReturnToCache();
 			return;
 		}
 		else

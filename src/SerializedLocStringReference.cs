@@ -30,9 +30,10 @@ public class SerializedLocStringReference : ISerializedLocString
 
 	public override bool Equals(object obj)
 	{
-		// A direct cast, so an argument of another type throws InvalidCastException and null
-		// throws NullReferenceException.
-		var otherLoc = (SerializedLocStringReference)obj;
+		// null and other types are not equal.
+		var otherLoc = obj as SerializedLocStringReference;
+		if (otherLoc == null)
+			return false;
 		// If IDs are not the same, then not equal.
 		if (this.id != otherLoc.id)
 			return false;

@@ -159,6 +159,7 @@ public class JsonIdTests
         MongoObjectId value;
         Assert.False(bag.TryGetValueAsMongoObjectId("num", out value));
         Assert.Equal((MongoObjectId?)sm_id, bag.GetValueAsNullableMongoObjectId("s"));
+        Assert.Equal((MongoObjectId?)sm_id, bag.GetValueAsNullableMongoObjectId("obj"));
         Assert.Null(bag.GetValueAsNullableMongoObjectId("nil"));
         Assert.Equal(new[] { sm_id, default(MongoObjectId), default(MongoObjectId) }, bag.GetValueAsMongoObjectIdArray("arr"));
         Assert.Equal(new MongoObjectId?[] { sm_id, null, null }, bag.GetValueAsNullableMongoObjectIdArray("arr"));
@@ -201,6 +202,7 @@ public class JsonIdTests
         PlotId[] plots;
         Assert.True(bag.TryGetValueAsPlotIdArray("nil", out plots) && plots == null);
         Assert.False(bag.TryGetValueAsPlotIdArray("missing", out plots));
+        Assert.False(bag.TryGetValueAsPlotIdArray("p", out plots));
     }
 
     [Fact]
@@ -311,6 +313,9 @@ public class JsonIdTests
         Assert.Equal(PlotId.Empty, PlotId.Parse(""));
         Assert.Null((PlotIdClass)PlotId.Empty);
         Assert.Equal(PlotId.Empty, (PlotId)(PlotIdClass)null);
+        // Ids of another type, or null, are not equal.
+        Assert.False(new PlotId("plot-7").Equals(null) || new PlotId("plot-7").Equals("plot-7"));
+        Assert.False(new PlotIdClass("plot-7").Equals(new PlotId("plot-7")));
         Assert.Null((SceneIdClass)SceneId.Empty);
         Assert.Equal(SceneId.Empty, (SceneId)(SceneIdClass)null);
         Assert.Null((CharNameClass)CharName.Empty);

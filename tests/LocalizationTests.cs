@@ -110,6 +110,11 @@ public class LocalizationTests : IDisposable
         Assert.Equal("No id", new LocString("No id").LocalizedText);
         Assert.Equal("Hallo Welt", (string)new LocString(new LocId("aa000001"), "Hello world"));
 
+        // Strings of other types with the same text hash alike but are not equal, nor is null.
+        Assert.Equal(2, new HashSet<ILocString> { new LocString("No id"), new UserContentString("No id") }.Count);
+        Assert.False(new UserContentString("No id").Equals(new LocString("No id")) || new LocString("No id").Equals(null));
+        Assert.False(new LocId("aa000001").Equals(null) || new LocId("aa000001").Equals("aa000001"));
+
         // Italian has no document here.
         UseLanguage(Language.Italian);
         Assert.Equal("Hello world", new LocString(new LocId("aa000001"), "Hello world").ToString());
@@ -216,6 +221,7 @@ public class LocalizationTests : IDisposable
         Assert.Equal("Schwert", copy.LocalizedText);
         Assert.Equal("Schwert", copy.ToLocString().LocalizedText);
         Assert.Equal("Schwert", new SerializedLocStringReference(copy).LocalizedText);
+        Assert.False(new SerializedLocStringReference(copy).Equals(null) || new SerializedLocStringReference(copy).Equals(copy));
     }
 
     [Fact]

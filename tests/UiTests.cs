@@ -210,6 +210,15 @@ public class UiTests : IDisposable
 		dialog.Show(() => confirmed++, () => cancelled += 10);
 		Assert.Equal(3, cancelled);
 		Assert.Equal(1, confirmed);
+
+		// A cancel callback that shows the dialog again leaves it open for its new caller.
+		dialog.Hide();
+		Assert.True(Player.RunUntil(() => !dialog.Visible, 5));
+		dialog.Show(null, () => dialog.Show(() => confirmed++, () => cancelled++));
+		Assert.True(Player.RunUntil(() => dialog.FullyVisible, 5));
+		Click(cancel);
+		Assert.Equal(13, cancelled);
+		Assert.True(dialog.Shown);
 	}
 
 	[Fact]

@@ -24,7 +24,8 @@ namespace ShroudDatabase {
         }
 
         public override bool Equals (object obj) {
-            var other = (CharNameClass)obj;
+            var other = obj as CharNameClass;
+            if (obj != null && other == null) return false;
             return (CharName)this == (CharName)other;
         }
 

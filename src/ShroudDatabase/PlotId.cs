@@ -25,8 +25,8 @@ namespace ShroudDatabase {
         }
 
         public override bool Equals (object obj) {
-            // The unboxing cast throws if obj is null or not a PlotId, so Equals only accepts
-            // another PlotId.
+            // Only another PlotId can be equal; null and other types are not.
+            if (!(obj is PlotId)) return false;
             var other = (PlotId)obj;
             return Id == other.Id;
         }

@@ -15,9 +15,10 @@ namespace ShroudDatabase {
         }
 
         public override bool Equals (object obj) {
-            // The cast throws for any non-PlotIdClass argument; a null argument reaches
-            // EqualsInternal and compares as a null Id.
-            var other = (PlotIdClass)obj;
+            // Any non-PlotIdClass argument is not equal; a null argument reaches EqualsInternal
+            // and compares as a null Id.
+            var other = obj as PlotIdClass;
+            if (obj != null && other == null) return false;
             return EqualsInternal(this, other);
         }
 

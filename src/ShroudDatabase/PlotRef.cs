@@ -19,8 +19,9 @@ namespace ShroudDatabase {
         }
 
         public override bool Equals (object obj) {
-            // The cast throws for a non-PlotRef argument; null is handled in EqualsInternal.
-            var other = (PlotRef)obj;
+            // A non-PlotRef argument is not equal; null is handled in EqualsInternal.
+            var other = obj as PlotRef;
+            if (obj != null && other == null) return false;
             return EqualsInternal (this, other);
         }
 

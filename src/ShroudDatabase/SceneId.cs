@@ -63,7 +63,8 @@ namespace ShroudDatabase
 
         public override bool Equals(object obj)
         {
-            // The unboxing cast throws for null or non-SceneId arguments.
+            // null and non-SceneId arguments are not equal.
+            if (!(obj is SceneId)) return false;
             var other = (SceneId)obj;
             return EqualsInternal(this, other);
         }

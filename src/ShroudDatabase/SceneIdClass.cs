@@ -18,7 +18,8 @@ namespace ShroudDatabase {
         }
 
         public override bool Equals (object obj) {
-            var other = (SceneIdClass)obj;
+            var other = obj as SceneIdClass;
+            if (obj != null && other == null) return false;
             return (SceneId)this == (SceneId)other;
         }
 

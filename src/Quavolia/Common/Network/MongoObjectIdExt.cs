@@ -11,9 +11,9 @@ namespace Quavolia.Common.Network
     {
         public static bool TryGetValueAsNullableMongoObjectId(this JSONPropertyBag Owner, string key, out MongoObjectId? ObjectId)
         {
-            // Anything that is not a MongoObjectId is cast to string, so a raw ObjectId or a
-            // number stored here throws.
-            return Owner.TryGetValueAsNullable<MongoObjectId>(key, v => (v is MongoObjectId) ? (MongoObjectId)v : new MongoObjectId((string)v), out ObjectId);
+            // A raw ObjectId is wrapped; anything else that is not a MongoObjectId is cast to
+            // string, so a number stored here throws.
+            return Owner.TryGetValueAsNullable<MongoObjectId>(key, v => (v is MongoObjectId) ? (MongoObjectId)v : (v is MongoDB.Bson.ObjectId) ? new MongoObjectId((MongoDB.Bson.ObjectId)v) : new MongoObjectId((string)v), out ObjectId);
         }
 
         public static MongoObjectId? GetValueAsNullableMongoObjectId(this JSONPropertyBag Owner, string key)

@@ -98,9 +98,8 @@ namespace Quavolia.Common.Network
                 value = null;
                 return true;
             }
-            // A direct cast throws for a non-list value instead of yielding null, so the null
-            // check after it only catches the case handled above.
-            var collection = (IList)obj;
+            // A non-list value gives null here, and false below.
+            var collection = obj as IList;
             if (collection == null) {
                 value = null;
                 return false;

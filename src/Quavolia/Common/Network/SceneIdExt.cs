@@ -92,9 +92,8 @@ namespace Quavolia.Common.Network
                 value = null;
                 return true;
             }
-            // A direct cast throws for a non-list value, so the null check after it only catches
-            // the case handled above.
-            var collection = (System.Collections.IList)obj;
+            // A non-list value gives null here, and false below.
+            var collection = obj as System.Collections.IList;
             if (collection == null) {
                 value = null;
                 return false;
