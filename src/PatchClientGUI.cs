@@ -314,10 +314,10 @@ public class PatchClientGUI : MonoBehaviour
 		string mochiID = "";
 		if (!string.IsNullOrEmpty(mochiID))
 		{
-			IntPtr b = FindWindow(null, "Shroud of the Avatar - Launcher");
-			if (b != IntPtr.Zero)
+			IntPtr window = FindWindow(null, "Shroud of the Avatar - Launcher");
+			if (window != IntPtr.Zero)
 			{
-				SetWindowText(b, mochiID + "Shroud of the Avatar - Launcher");
+				SetWindowText(window, mochiID + "Shroud of the Avatar - Launcher");
 			}
 		}
 
@@ -422,14 +422,14 @@ public class PatchClientGUI : MonoBehaviour
 	/**
 	 * Try matching a running process's executable name with a given name in a (hopefully) cross-platform way :)
 	 */
-	bool ProcessMatchesExecutableName(Process proc, string s)
+	bool ProcessMatchesExecutableName(Process proc, string executableName)
 	{
 		if (IsWindows())
 		{
 			try
 			{
 				string myFileName = Path.GetFileNameWithoutExtension(proc.MainModule.FileName);
-				if (myFileName == s)
+				if (myFileName == executableName)
 				{
 					return true;
 				}
@@ -444,18 +444,18 @@ public class PatchClientGUI : MonoBehaviour
 			Process ps = new Process();
 			ps.StartInfo.FileName = "/bin/sh";
 			ps.StartInfo.Arguments = "-c \"ps wwp " + proc
-				.Id.ToString() + " | grep -F '" + s + "'\"";
+				.Id.ToString() + " | grep -F '" + executableName + "'\"";
 			ps.StartInfo.UseShellExecute = false;
 			ps.StartInfo.RedirectStandardOutput = true;
 			ps.Start();
 
-			string name = ps.StandardOutput.ReadToEnd();
+			string output = ps.StandardOutput.ReadToEnd();
 			ps.WaitForExit();
 
 			Debug.Log("# Check running process:\n" +
-					"$ " + ps.StartInfo.FileName + " " + ps.StartInfo.Arguments + "\n" + name);
+					"$ " + ps.StartInfo.FileName + " " + ps.StartInfo.Arguments + "\n" + output);
 
-			return name.Length > 0;
+			return output.Length > 0;
 		}
 
 		return false;
@@ -1272,10 +1272,10 @@ public class PatchClientGUI : MonoBehaviour
 			string line = settingsFile.ReadLine();
 			while (line != null)
 			{
-				string[] rowString = line.Split('=');
-				if (rowString.Length == 2)
+				string[] keyValue = line.Split('=');
+				if (keyValue.Length == 2)
 				{
-					settingsDict.Add(rowString[0], rowString[1]);
+					settingsDict.Add(keyValue[0], keyValue[1]);
 				}
 
 				line = settingsFile.ReadLine();
@@ -1377,14 +1377,14 @@ public class PatchClientGUI : MonoBehaviour
 		}
 
 		Debug.Log("GetLatestVersion=" + www.text);
-		string error = www.text;
+		string response = www.text;
 		// responses that don't start with '|' (e.g. HTML error pages) are rejected
-		if (!error.StartsWith("|"))
+		if (!response.StartsWith("|"))
 		{
 			SetError(new LocString(new LocId("c6a0ab15"), "Unable to connect to update server."));
 			yield break;
 		}
-		string[] versionInfo = error.Substring(1).Split(new Char[] { '|' });
+		string[] versionInfo = response.Substring(1).Split(new Char[] { '|' });
 		settingsDict.Add("latestVersion", versionInfo[0]);
 		settingsDict.Add("patchVersion", versionInfo[1]);
 		settingsDict.Add("downloadlink", versionInfo[2]);
@@ -1542,14 +1542,12 @@ public class PatchClientGUI : MonoBehaviour
 
 	private string GetDhtFilePath()
 	{
-		string dhtPath = TouchVarPath();
-		return dhtPath + "/DhtNodes";
+		return TouchVarPath() + "/DhtNodes";
 	}
 
 	private string GetDownloadsDirectory()
 	{
-		string downloadsPath = TouchVarPath();
-		return downloadsPath + "/Downloads/";
+		return TouchVarPath() + "/Downloads/";
 	}
 
 	private static string GetCurrentDirectory()
@@ -1559,8 +1557,7 @@ public class PatchClientGUI : MonoBehaviour
 
 	private string GetPatchStartedFilePath(string patchVersion)
 	{
-		string patchStartedFilePath = TouchVarPath();
-		return patchStartedFilePath + "/" + patchVersion + kPatchStartFileExtension;
+		return TouchVarPath() + "/" + patchVersion + kPatchStartFileExtension;
 	}
 
 	private bool CheckForAndDeletePatchStartFiles()
@@ -2717,8 +2714,7 @@ public class PatchClientGUI : MonoBehaviour
 	{
 		get
 		{
-			string filePath = string.Empty;
-			filePath = string.Format("{0}{1}Shroud of the Avatar_Data", Directory.GetParent(Application.dataPath).FullName,
+			string filePath = string.Format("{0}{1}Shroud of the Avatar_Data", Directory.GetParent(Application.dataPath).FullName,
 				Path.DirectorySeparatorChar);
 			if (!Directory.Exists(filePath))
 			{

@@ -76,17 +76,17 @@ public class PatchClientPreferences
 		Dictionary<string, string> values = new Dictionary<string, string>();
 		foreach (string line in File.ReadAllLines(m_filePath))
 		{
-			int split = line.IndexOf('=');
-			if (split > 0)
+			int separatorIndex = line.IndexOf('=');
+			if (separatorIndex > 0)
 			{
-				values[line.Substring(0, split)] = line.Substring(split + 1);
+				values[line.Substring(0, separatorIndex)] = line.Substring(separatorIndex + 1);
 			}
 		}
 
-		string text;
-		if (values.TryGetValue("LaunchArguments", out text))
+		string launchArguments;
+		if (values.TryGetValue("LaunchArguments", out launchArguments))
 		{
-			m_launchArguments = text;
+			m_launchArguments = launchArguments;
 		}
 		m_useBitTorrent = ReadBool(values, "UseBitTorrent", m_useBitTorrent);
 		m_maxUploadSpeed = ReadInt(values, "MaxUploadSpeed", m_maxUploadSpeed);
@@ -119,9 +119,9 @@ public class PatchClientPreferences
 
 	private static bool ReadBool(Dictionary<string, string> values, string key, bool defaultValue)
 	{
-		string text;
+		string rawValue;
 		bool value;
-		if (values.TryGetValue(key, out text) && bool.TryParse(text, out value))
+		if (values.TryGetValue(key, out rawValue) && bool.TryParse(rawValue, out value))
 		{
 			return value;
 		}
@@ -130,9 +130,9 @@ public class PatchClientPreferences
 
 	private static int ReadInt(Dictionary<string, string> values, string key, int defaultValue)
 	{
-		string text;
+		string rawValue;
 		int value;
-		if (values.TryGetValue(key, out text) && int.TryParse(text, out value))
+		if (values.TryGetValue(key, out rawValue) && int.TryParse(rawValue, out value))
 		{
 			return value;
 		}

@@ -49,12 +49,12 @@ public class UtilsPatcher
 		using (FileStream stream = File.OpenRead(path))
 		{
 			byte[] hash = md5.ComputeHash(stream);
-			StringBuilder text = new StringBuilder(hash.Length * 2);
+			StringBuilder hex = new StringBuilder(hash.Length * 2);
 			foreach (byte b in hash)
 			{
-				text.Append(b.ToString("x2"));
+				hex.Append(b.ToString("x2"));
 			}
-			return text.ToString();
+			return hex.ToString();
 		}
 	}
 }
