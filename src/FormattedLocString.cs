@@ -41,8 +41,8 @@ public struct FormattedLocString : ILocString
         {
             return false;
         }
-        FormattedLocString Other = (FormattedLocString)obj;
-        return this == Other; 
+        FormattedLocString other = (FormattedLocString)obj;
+        return this == other; 
     }
 
     public override int GetHashCode()

@@ -106,8 +106,8 @@ public class LanguageManager
 
             // GetSystemDefaultLCID is a KERNEL32 call, so on platforms without it this throws and
             // the catch keeps the earlier culture.
-            int cult = GetSystemDefaultLCID();
-            _SystemLanguageCulture = CultureInfo.GetCultureInfo(cult);
+            int lcid = GetSystemDefaultLCID();
+            _SystemLanguageCulture = CultureInfo.GetCultureInfo(lcid);
             Thread.CurrentThread.CurrentCulture = _SystemLanguageCulture;
         }
         catch (Exception ex) //catch any exception because we're doing this in a static constructor
@@ -572,13 +572,13 @@ public class LanguageManager
         if (locString.LocMode == SerializedLocString.Mode.DoNotLocalize)
             return locString.UnlocalizedText;
 
-        SerializedAssetLocalizationDatabase.LocValue text;
+        SerializedAssetLocalizationDatabase.LocValue localizedValue;
         // When no translation is found, the source text is shown. The database for English always
         // returns false here.
-        if (!m_assetsDatabase.GetLocalizedText(locString, out text))
+        if (!m_assetsDatabase.GetLocalizedText(locString, out localizedValue))
             return locString.UnlocalizedText ?? string.Empty;
 
-        return text.Text ?? string.Empty;
+        return localizedValue.Text ?? string.Empty;
     }
     #endregion
 
@@ -638,11 +638,11 @@ public class LanguageManager
         // below.
         xml.LoadXml(document);
 
-        XmlNode scripts = xml.SelectSingleNode(rootNodeName);
-        if (scripts == null)
+        XmlNode root = xml.SelectSingleNode(rootNodeName);
+        if (root == null)
             throw new InvalidOperationException("Xml root element not found: " + rootNodeName);
 
-        var nodeList = scripts.SelectNodes(elemName);
+        var nodeList = root.SelectNodes(elemName);
         // An exception from one record stops the loop, so records after it are not loaded, but the
         // ones already added stay.
         try

@@ -104,8 +104,7 @@ public struct LocString : ILocString
             else
             {
                 // The first use in play mode creates the manager, which reads files and loads XML.
-                string locText = LanguageManager.Instance.GetLocalizedText(this);
-                return locText;
+                return LanguageManager.Instance.GetLocalizedText(this);
             }
         }
     }

@@ -93,9 +93,9 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 		Application.logMessageReceived += LogCallbackThreaded;
 
 		LogSystemInfo();
-		string text = string.Format("{0}, LocalTime={1}, Patch={2}", GameVersion.GetFullVersionString(), DateTime.Now, @"kesslerun.2");
-		Debug.Log(text);
-		LogEvent(text, LogType.Warning);
+		string versionInfo = string.Format("{0}, LocalTime={1}, Patch={2}", GameVersion.GetFullVersionString(), DateTime.Now, @"kesslerun.2");
+		Debug.Log(versionInfo);
+		LogEvent(versionInfo, LogType.Warning);
 	}
 
 	private void LogCallbackThreaded(string condition, string stackTrace, LogType type)
@@ -252,11 +252,11 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 	{
 		// Splits at the first colon only, so the port part keeps any further colons; no port means
 		// _serverPort.
-		string[] array = hostString.Split(new char[1] { ':' }, 2);
-		hostString = ResolveHost(array[0]);
-		if (array.Length > 1)
+		string[] parts = hostString.Split(new char[1] { ':' }, 2);
+		hostString = ResolveHost(parts[0]);
+		if (parts.Length > 1)
 		{
-			hostString = hostString + ":" + array[1];
+			hostString = hostString + ":" + parts[1];
 		}
 		else
 		{
@@ -269,15 +269,13 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 	{
 		try
 		{
-			IPAddress[] hostAddresses = Dns.GetHostAddresses(hostString);
-			IPAddress[] array = hostAddresses;
-			foreach (IPAddress iPAddress in array)
+			foreach (IPAddress address in Dns.GetHostAddresses(hostString))
 			{
 				// Only IPv4 is accepted; a host with only IPv6 addresses falls back to the
 				// original name.
-				if (iPAddress != null && iPAddress.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+				if (address != null && address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
 				{
-					return iPAddress.ToString();
+					return address.ToString();
 				}
 			}
 		}
@@ -299,49 +297,49 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 	{
 		var stringBuilder = new StringBuilder(256);
 		string format = "{0}{1}={2}";
-		string arg = ", ";
+		string separator = ", ";
 		stringBuilder.Append("SystemInfo, ");
 		stringBuilder.AppendFormat(format, string.Empty, "graphicsDeviceName", SystemInfo.graphicsDeviceName);
-		stringBuilder.AppendFormat(format, arg, "graphicsMemorySize", SystemInfo.graphicsMemorySize);
-		stringBuilder.AppendFormat(format, arg, "graphicsDeviceType", SystemInfo.graphicsDeviceType);
-		stringBuilder.AppendFormat(format, arg, "operatingSystem", SystemInfo.operatingSystem);
-		stringBuilder.AppendFormat(format, arg, "processorCount", SystemInfo.processorCount);
-		stringBuilder.AppendFormat(format, arg, "processorType", SystemInfo.processorType);
-		stringBuilder.AppendFormat(format, arg, "systemMemorySize", SystemInfo.systemMemorySize);
+		stringBuilder.AppendFormat(format, separator, "graphicsMemorySize", SystemInfo.graphicsMemorySize);
+		stringBuilder.AppendFormat(format, separator, "graphicsDeviceType", SystemInfo.graphicsDeviceType);
+		stringBuilder.AppendFormat(format, separator, "operatingSystem", SystemInfo.operatingSystem);
+		stringBuilder.AppendFormat(format, separator, "processorCount", SystemInfo.processorCount);
+		stringBuilder.AppendFormat(format, separator, "processorType", SystemInfo.processorType);
+		stringBuilder.AppendFormat(format, separator, "systemMemorySize", SystemInfo.systemMemorySize);
 		return stringBuilder.ToString();
 	}
 
 	private void HandleNewMessageData(JSONPropertyBag Data)
 	{
-		JSONPropertyBag arg = ServerMessages;
-		string[] array = new string[Data.Count];
-		Data.Keys.CopyTo(array, 0);
-		for (int i = 0; i < array.Length; i++)
+		JSONPropertyBag oldMessages = ServerMessages;
+		string[] keys = new string[Data.Count];
+		Data.Keys.CopyTo(keys, 0);
+		for (int i = 0; i < keys.Length; i++)
 		{
-			string text = array[i];
+			string key = keys[i];
 
 
-			if (ServerMessages.ContainsKey(text))
+			if (ServerMessages.ContainsKey(key))
 			{
 				// This compares references, so a value with equal content but a new instance still
 				// counts as changed.
-				if (ServerMessages[text] != Data[text])
+				if (ServerMessages[key] != Data[key])
 				{
-					ServerMessages[text] = Data.GetValueAsJSONPropertyBag(text);
+					ServerMessages[key] = Data.GetValueAsJSONPropertyBag(key);
 					// The listener is raised once for each changed key, and old and new both point
 					// to the same ServerMessages bag.
 					if (this.NewsOfTheDayChanged != null)
 					{
-						this.NewsOfTheDayChanged(arg, ServerMessages);
+						this.NewsOfTheDayChanged(oldMessages, ServerMessages);
 					}
 				}
 			}
 			else
 			{
-				ServerMessages[text] = Data.GetValueAsJSONPropertyBag(text);
+				ServerMessages[key] = Data.GetValueAsJSONPropertyBag(key);
 				if (this.NewsOfTheDayChanged != null)
 				{
-					this.NewsOfTheDayChanged(arg, ServerMessages);
+					this.NewsOfTheDayChanged(oldMessages, ServerMessages);
 				}
 			}
 
@@ -358,16 +356,16 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 	{
 		// Keys are copied first because entries are removed while iterating. Only "m" and integer
 		// keys survive; "12" stays, "abc" is removed.
-		string[] array = new string[messageData.Count];
-		messageData.Keys.CopyTo(array, 0);
-		for (int i = 0; i < array.Length; i++)
+		string[] keys = new string[messageData.Count];
+		messageData.Keys.CopyTo(keys, 0);
+		for (int i = 0; i < keys.Length; i++)
 		{
-			if (array[i] != "m")
+			if (keys[i] != "m")
 			{
 				int result = -1;
-				if (!int.TryParse(array[i], out result))
+				if (!int.TryParse(keys[i], out result))
 				{
-					messageData.Remove(array[i]);
+					messageData.Remove(keys[i]);
 				}
 			}
 		}
@@ -415,8 +413,8 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 			}
 			if (!_loggingClientInterface.RcvOperationResponse(this, portMessage))
 			{
-				string message2 = "OnOperationResponse: UNKNOWN OpCode: " + portMessage.OpCode;
-				_log.Warn(message2);
+				string message = "OnOperationResponse: UNKNOWN OpCode: " + portMessage.OpCode;
+				_log.Warn(message);
 			}
 		}
 		cacheContext.ReturnToCache();
@@ -472,10 +470,10 @@ internal class NetworkLogging : MonoBehaviour, IPhotonPeerListener, LoggingClien
 		// the new one; news and radio are requested only on the final server.
 		if (RedirectAddress != null)
 		{
-			string text = ResolveHostWithPort(RedirectAddress);
-			if (_serverAddress != text)
+			string resolvedAddress = ResolveHostWithPort(RedirectAddress);
+			if (_serverAddress != resolvedAddress)
 			{
-				_serverAddress = text;
+				_serverAddress = resolvedAddress;
 				Peer.Disconnect();
 				return;
 			}

@@ -137,8 +137,7 @@ public class SerializedLocString : ISerializedLocString, ISerializationCallbackR
                 return this.UnlocalizedText ?? "<null>";
             }
 
-            String locString = LanguageManager.Instance.GetLocalizedText(this);
-            return locString;
+            return LanguageManager.Instance.GetLocalizedText(this);
         }
     }
 
@@ -195,7 +194,7 @@ public class SerializedLocString : ISerializedLocString, ISerializationCallbackR
             return null;
         }
 
-        JSONPropertyBag jSONPropertyBag = new JSONPropertyBag(4);
+        JSONPropertyBag jsonBag = new JSONPropertyBag(4);
 
         String trimmedText = locString.text != null ? locString.text.Trim() : null;
         String trimmedComment = locString.comment != null ? locString.comment.Trim() : null;
@@ -204,30 +203,30 @@ public class SerializedLocString : ISerializedLocString, ISerializationCallbackR
         // text is dropped on save.
         if (!string.IsNullOrEmpty(trimmedText))
         {
-            jSONPropertyBag.Add(SerializedLocString.kTextFieldName, trimmedText);
-            jSONPropertyBag.Add(SerializedLocString.kIdFieldName, locString.id);
+            jsonBag.Add(SerializedLocString.kTextFieldName, trimmedText);
+            jsonBag.Add(SerializedLocString.kIdFieldName, locString.id);
         }
 
         if (!string.IsNullOrEmpty(trimmedComment))
         {
-            jSONPropertyBag.Add(SerializedLocString.kCommentFieldName, trimmedComment);
+            jsonBag.Add(SerializedLocString.kCommentFieldName, trimmedComment);
         }
 
         // The default Localized mode is left out to keep the JSON small, and a missing mode key is
         // read back as that default.
         if (locString.mode != Mode.Localized)
         {
-            jSONPropertyBag.Add(SerializedLocString.kModeFieldName, locString.mode.ToString());
+            jsonBag.Add(SerializedLocString.kModeFieldName, locString.mode.ToString());
         }
 
         // Nothing worth keeping gives null rather than an empty JSON object, which leaves the
         // serialized data field empty.
-        if (jSONPropertyBag.Count == 0)
+        if (jsonBag.Count == 0)
         {
             return null;
         }
 
-        return jSONPropertyBag.ToString();
+        return jsonBag.ToString();
     }
 
     /// <summary>

@@ -67,8 +67,7 @@ public class SerializedLocStringReference : ISerializedLocString
 			{
 				return this.UnlocalizedText ?? "<null>";
 			}
-			string localizedText = LanguageManager.Instance.GetLocalizedText(this);
-			return localizedText;
+			return LanguageManager.Instance.GetLocalizedText(this);
 		}
 	}
 
