@@ -64,9 +64,9 @@ namespace ShroudDatabase
             if (!(obj is MongoObjectId))
                 return false;
 
-            MongoObjectId objectId = (MongoObjectId)obj;
+            MongoObjectId other = (MongoObjectId)obj;
             
-            return this.objectId == objectId.objectId;
+            return this.objectId == other.objectId;
         }
 
         public override int GetHashCode()

@@ -47,11 +47,11 @@ namespace ShroudDatabase
         public override int GetHashCode ()
         {
             // A null Name hashes like an empty string; Scenario is mixed in only when present.
-            int num = (this.Name != null) ? this.Name.GetHashCode () : string.Empty.GetHashCode ();
+            int hash = (this.Name != null) ? this.Name.GetHashCode () : string.Empty.GetHashCode ();
             if (this.Scenario != null) {
-                num ^= this.Scenario.GetHashCode ();
+                hash ^= this.Scenario.GetHashCode ();
             }
-            return num;
+            return hash;
         }
 
         static bool EqualsInternal(SceneId lhs, SceneId rhs)

@@ -75,7 +75,7 @@ namespace Quavolia.Common
             for (int i = 0; i < inString.Length; i++)
             {
                 char c = inString[i];
-                int cIndex = (int)c;
+                int cIndex = c;
                 if (cIndex < MapSize)
                 {
                     // If no char changed, the original instance is returned and no new string is
@@ -99,7 +99,7 @@ namespace Quavolia.Common
             for (int i = 0; i < inString.Length; i++)
             {
                 char c = inString[i];
-                int cIndex = (int)c;
+                int cIndex = c;
                 if (cIndex < MapSize)
                 {
                     mutated = mutated || (c != toNonDiacriticLowerCase[cIndex]);
@@ -117,7 +117,7 @@ namespace Quavolia.Common
 
         public static char RemoveDiacritic(char c)
         {
-            int cIndex = (int)c;
+            int cIndex = c;
             if (cIndex < MapSize)
             {
                 return toNonDiacritic[cIndex];
@@ -130,7 +130,7 @@ namespace Quavolia.Common
 
         public static char ToLowerRemoveDiacritic(char c)
         {
-            int cIndex = (int)c;
+            int cIndex = c;
             if (cIndex < MapSize)
             {
                 return toNonDiacriticLowerCase[cIndex];
@@ -331,7 +331,7 @@ namespace Quavolia.Common
             for(int i = 0; i < obj.Length; ++i)
             {
                 char charToUse = (ignoreCase ? ToLowerRemoveDiacritic(obj[i]) : RemoveDiacritic(obj[i]));
-                ushort charValue = (ushort)charToUse;
+                ushort charValue = charToUse;
                 hash ^= (ulong)(charValue >> 8);
                 hash *= 1099511628211;
                 hash ^= (ulong)(charValue & 0xFF);

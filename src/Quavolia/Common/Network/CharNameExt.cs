@@ -40,18 +40,18 @@ namespace Quavolia.Common.Network
         {
             // For example, "<id>,Ann,Lee,1" splits into four parts. With only three parts the
             // gender defaults to 0. Any parts after the fourth are ignored.
-            string[] data = val.Split(new char[] { ',' });
-            if (data.Length < 3)
+            string[] parts = val.Split(new char[] { ',' });
+            if (parts.Length < 3)
             {
                 value = default(CharName);
                 return false;
             }
             // The MongoObjectId and int.Parse calls can throw on a bad id or gender, so this Try
             // method does not catch every kind of bad input.
-            value.CharacterId = new MongoObjectId(data[0]);
-            value.FirstName = data[1];
-            value.LastName = data[2];
-            value.Gender = (CharacterGender)((data.Length < 4) ? 0 : int.Parse(data[3]));
+            value.CharacterId = new MongoObjectId(parts[0]);
+            value.FirstName = parts[1];
+            value.LastName = parts[2];
+            value.Gender = (CharacterGender)((parts.Length < 4) ? 0 : int.Parse(parts[3]));
             return true;
         }
 
@@ -88,7 +88,7 @@ namespace Quavolia.Common.Network
             return result;
         }
 
-        public static bool TryGetValueAsNullableCharName(this JSONPropertyBag Owner, string key, out CharName? ObjectId)
+        public static bool TryGetValueAsNullableCharName(this JSONPropertyBag Owner, string key, out CharName? value)
         {
             return Owner.TryGetValueAsNullable<CharName>(key, v => 
             {
@@ -97,7 +97,7 @@ namespace Quavolia.Common.Network
                 return (v is CharName) ? (CharName)v :
                        (v is CharNameClass) ? (CharName)(CharNameClass)v :
                        CharName.Parse((string)v);
-            }, out ObjectId);
+            }, out value);
         }
         
         public static CharName? GetValueAsNullableCharName(this JSONPropertyBag Owner, string key)

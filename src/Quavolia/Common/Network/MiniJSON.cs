@@ -221,8 +221,7 @@ namespace Quavolia.Common.Network
             try
             {
 			    int index = 0;
-			    var result = parseValue(charArray, ref index, tmpBuffer);
-			    return result;
+			    return parseValue(charArray, ref index, tmpBuffer);
             }
             finally
             {
@@ -483,8 +482,7 @@ namespace Quavolia.Common.Network
         /// </summary>
         private static DataBuffer parseDataBuffer(CharArray json, ref int index, StringBuilder tmpBuffer)
         {
-            StringBuilder outString = tmpBuffer;
-            outString.Length = 0;
+            tmpBuffer.Length = 0;
             nextToken(json, ref index);
             eatWhitespace(json, ref index);
 
@@ -498,7 +496,7 @@ namespace Quavolia.Common.Network
                     break;
                 }
 
-                outString.Append(input);
+                tmpBuffer.Append(input);
             }
 
             return Base64Encoder.Decode(tmpBuffer);
@@ -1365,14 +1363,14 @@ namespace Quavolia.Common.Network
                     byte b1 = dataBuff[i + 1];
                     byte b2 = dataBuff[i + 2];
 
-                    char c2 = (char)(kBaseEncodeChar + (b0 & 0x3F));
-                    outString.Append(c2);
-                    c2 = (char)(kBaseEncodeChar + ((b0 & 0xC0) + (b1 & 0x3F)) / 4);
-                    outString.Append(c2);
-                    c2 = (char)(kBaseEncodeChar + ((b1 & 0xC0) + (b2 & 0x3F)) / 4);
-                    outString.Append(c2);
-                    c2 = (char)(kBaseEncodeChar + ( ( (b2 & 0xC0) + ( (b1 & 0x03) * 16) ) / 4 + (b2 & 0x03) ));
-                    outString.Append( c2 );
+                    char c = (char)(kBaseEncodeChar + (b0 & 0x3F));
+                    outString.Append(c);
+                    c = (char)(kBaseEncodeChar + ((b0 & 0xC0) + (b1 & 0x3F)) / 4);
+                    outString.Append(c);
+                    c = (char)(kBaseEncodeChar + ((b1 & 0xC0) + (b2 & 0x3F)) / 4);
+                    outString.Append(c);
+                    c = (char)(kBaseEncodeChar + ( ( (b2 & 0xC0) + ( (b1 & 0x03) * 16) ) / 4 + (b2 & 0x03) ));
+                    outString.Append( c );
                 }
 
                 if (i < length) 
@@ -1384,14 +1382,14 @@ namespace Quavolia.Common.Network
                     byte b0 = dataBuff[i];
                     byte b1 = (remaining == 1) ? dataBuff[i + 1] : (byte)0;
 
-                    char c2 = (char)(kBaseEncodeChar + (b0 & 0x3F));
-                    outString.Append( c2 );
-                    c2 = (char)(kBaseEncodeChar + ( (b0 & 0xC0) + (b1 & 0x3F) ) / 4);
-                    outString.Append( c2 );
-                    c2 = (char)(kBaseEncodeChar + ((b1 & 0xC0) / 4));
-                    outString.Append(c2);
-                    c2 = (char)(kBaseEncodeChar + ((b1 & 0x03) * 4));
-                    outString.Append(c2);
+                    char c = (char)(kBaseEncodeChar + (b0 & 0x3F));
+                    outString.Append( c );
+                    c = (char)(kBaseEncodeChar + ( (b0 & 0xC0) + (b1 & 0x3F) ) / 4);
+                    outString.Append( c );
+                    c = (char)(kBaseEncodeChar + ((b1 & 0xC0) / 4));
+                    outString.Append(c);
+                    c = (char)(kBaseEncodeChar + ((b1 & 0x03) * 4));
+                    outString.Append(c);
 
                     // Pad extra data with the padding char
                     if (remaining == 2)

@@ -43,12 +43,11 @@ namespace Quavolia.Common.Network
 
 
         public static JSONPropertyBag ToJSON(PlotRef plotRef) {
-            JSONPropertyBag bag = new JSONPropertyBag(3) {
+            return new JSONPropertyBag(3) {
                 { kSceneIdKey, plotRef.SceneId },
                 { kPlotIdKey, plotRef.PlotId },
                 { kUserIdKey, plotRef.UserId }
             };
-            return bag;
         }
 
         /// <summary>
@@ -57,8 +56,7 @@ namespace Quavolia.Common.Network
         /// </summary>
         public static PlotRef FromJSON(JSONPropertyBag Bag)
         {
-            var plotRef = new PlotRef(Bag.GetValueAsSceneId(kSceneIdKey), Bag.GetValueAsPlotId(kPlotIdKey), Bag.GetValueAsMongoObjectId(kUserIdKey));
-            return plotRef;
+            return new PlotRef(Bag.GetValueAsSceneId(kSceneIdKey), Bag.GetValueAsPlotId(kPlotIdKey), Bag.GetValueAsMongoObjectId(kUserIdKey));
         }
 
         public static PlotRef Parse (string Value) {

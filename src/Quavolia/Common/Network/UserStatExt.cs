@@ -58,12 +58,11 @@ namespace Quavolia.Common.Network
             }
             else
             {
-                UserStat result = new UserStat()
+                return new UserStat()
                 {
-                    Id = (UserStatId)Bag.GetValueAsEnum<UserStatId>(kIdKey),
+                    Id = Bag.GetValueAsEnum<UserStatId>(kIdKey),
                     Value = Bag.GetValueAsInt32(kValueKey)
                 };
-                return result;
             }
         }
         
@@ -96,9 +95,9 @@ namespace Quavolia.Common.Network
             }
         }
 
-        public static string Serialize(UserStat shelfItem)
+        public static string Serialize(UserStat stat)
         {
-            return UserStatExt.ToJSON(shelfItem).ToString();
+            return UserStatExt.ToJSON(stat).ToString();
         }
 
         public static bool TryGetValueAsUserStatArray(this JSONPropertyBag Owner, string key, out UserStat[] value)

@@ -61,7 +61,7 @@ namespace Quavolia.Common.Network
             }
             else
             {
-                VendorShelfItem result = new VendorShelfItem()
+                return new VendorShelfItem()
                 {
                     Id = Bag.GetValueAsMongoObjectId(kIdKey),
                     Item = Bag.GetValueAsJSONPropertyBag(kItemKey),
@@ -69,7 +69,6 @@ namespace Quavolia.Common.Network
                     ListingCharName = Bag.GetValueAsCharName(kListingCharNameKey),
                     TimeRemaining = Bag.GetValueAsTimeSpan(kTimeRemainingKey)
                 };
-                return result;
             }
         }
         

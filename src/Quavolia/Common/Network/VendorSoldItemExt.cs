@@ -99,9 +99,9 @@ namespace Quavolia.Common.Network
             }
         }
 
-        public static string Serialize(VendorSoldItem shelfItem)
+        public static string Serialize(VendorSoldItem soldItem)
         {
-            return VendorSoldItemExt.ToJSON(shelfItem).ToString();
+            return VendorSoldItemExt.ToJSON(soldItem).ToString();
         }
 
         public static bool TryGetValueAsVendorSoldItemArray(this JSONPropertyBag Owner, string key, out VendorSoldItem[] value)
