@@ -15,12 +15,7 @@ public class UIWidget : UIRect
 	public override float alpha
 	{
 		get { return m_color.a; }
-		set
-		{
-			Color c = m_color;
-			c.a = value;
-			m_color = c;
-		}
+		set { m_color.a = value; }
 	}
 
 	public virtual Material material
