@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job B9: TrackedCoroutine and CooperativeThread on the engine's coroutines, ObjCache,
+/// TrackedCoroutine and CooperativeThread on the engine's coroutines, ObjCache,
 /// DiacriticStringComparer, PortDebug and UnityLogger. Every test starts from Player.Reset().
 /// </summary>
 [Collection("Player")]

@@ -9,8 +9,8 @@ using ShroudDatabase;
 using Xunit;
 
 /// <summary>
-/// Jobs B3 (MiniJSON, JSONPropertyBag and the readers in Quavolia/Common/Network) and B4 (the
-/// database ids and the enum extensions).
+/// MiniJSON, JSONPropertyBag and the readers in Quavolia/Common/Network, the database ids and the
+/// enum extensions.
 /// </summary>
 public class JsonIdTests
 {
@@ -18,7 +18,7 @@ public class JsonIdTests
     private static readonly MongoObjectId sm_id = new MongoObjectId(kId);
     private static readonly CharName sm_name = new CharName { CharacterId = sm_id, FirstName = "Ann", LastName = "Lee", Gender = CharacterGender.Female };
 
-    // B3: nested objects, arrays, numbers, booleans, null and DATA(...) parse into a bag and come
+    // Nested objects, arrays, numbers, booleans, null and DATA(...) parse into a bag and come
     // back as the same text.
     [Fact]
     public void JsonTextRoundTripsThroughBag()
@@ -114,14 +114,14 @@ public class JsonIdTests
         Assert.Null(bag.GetValueAsJSONPropertyBag("nil"));
 
         Converter<object, int> toInt = v => Convert.ToInt32(v);
-        int? n;
-        Assert.True(bag.TryGetValueAsNullable("num", toInt, out n) && n == 2);
-        Assert.True(bag.TryGetValueAsNullable("nil", toInt, out n) && n == null);
-        Assert.False(bag.TryGetValueAsNullable("missing", toInt, out n));
-        int[] a;
-        Assert.True(bag.TryGetValueAsArray("arr", toInt, out a) && a[1] == 2);
-        Assert.True(bag.TryGetValueAsArray("nil", toInt, out a) && a == null);
-        Assert.False(bag.TryGetValueAsArray("num", toInt, out a));
+        int? value;
+        Assert.True(bag.TryGetValueAsNullable("num", toInt, out value) && value == 2);
+        Assert.True(bag.TryGetValueAsNullable("nil", toInt, out value) && value == null);
+        Assert.False(bag.TryGetValueAsNullable("missing", toInt, out value));
+        int[] values;
+        Assert.True(bag.TryGetValueAsArray("arr", toInt, out values) && values[1] == 2);
+        Assert.True(bag.TryGetValueAsArray("nil", toInt, out values) && values == null);
+        Assert.False(bag.TryGetValueAsArray("num", toInt, out values));
         Assert.Null(bag.GetValueAsArray("missing", toInt));
     }
 
@@ -163,9 +163,9 @@ public class JsonIdTests
         Assert.Null(bag.GetValueAsNullableMongoObjectId("nil"));
         Assert.Equal(new[] { sm_id, default(MongoObjectId), default(MongoObjectId) }, bag.GetValueAsMongoObjectIdArray("arr"));
         Assert.Equal(new MongoObjectId?[] { sm_id, null, null }, bag.GetValueAsNullableMongoObjectIdArray("arr"));
-        MongoObjectId[] array;
-        Assert.True(bag.TryGetValueAsMongoObjectIdArray("nil", out array) && array == null);
-        Assert.False(bag.TryGetValueAsMongoObjectIdArray("s", out array));
+        MongoObjectId[] ids;
+        Assert.True(bag.TryGetValueAsMongoObjectIdArray("nil", out ids) && ids == null);
+        Assert.False(bag.TryGetValueAsMongoObjectIdArray("s", out ids));
     }
 
     [Fact]
@@ -271,7 +271,7 @@ public class JsonIdTests
         Assert.Equal(0, new JSONPropertyBag { { "x", "{broken" } }.GetValueAsVendorShelfItem("x").Price);
     }
 
-    // B4: the ids round-trip through their text forms, SceneId also through XML.
+    // The ids round-trip through their text forms, SceneId also through XML.
     [Fact]
     public void IdsRoundTripThroughText()
     {

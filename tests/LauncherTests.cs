@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
-// The launcher's jobs (L1-L9), each run as a user runs it: start.sh lays out an install and runs the launcher, whose screen
+// The launcher, run as a user runs it: start.sh lays out an install and runs the launcher, whose screen
 // output is read and whose standard input takes the commands; the patch server stand-in runs in the test on a free port.
 [Collection("Player")]
 public class LauncherTests : IDisposable
@@ -49,7 +49,7 @@ public class LauncherTests : IDisposable
 	}
 
 	[Fact]
-	public void L1_UpdatePatchesTheOlderGameToTheLatestVersion()
+	public void UpdatePatchesTheOlderGameToTheLatestVersion()
 	{
 		PatchServer server = Server("--rate", "8");
 		Run run = Start(server, "install", "--reset");
@@ -67,7 +67,7 @@ public class LauncherTests : IDisposable
 	}
 
 	[Fact]
-	public void L2_UpToDateGameGoesStraightToSeeding()
+	public void UpToDateGameGoesStraightToSeeding()
 	{
 		PatchServer server = Server();
 		Run run = Start(server, "install", "--reset", "GAME_VERSION=3");
@@ -80,7 +80,7 @@ public class LauncherTests : IDisposable
 	}
 
 	[Fact]
-	public void L3_LaunchStartsTheGameWithItsArgumentsThenSeedsOrQuits()
+	public void LaunchStartsTheGameWithItsArgumentsThenSeedsOrQuits()
 	{
 		PatchServer server = Server();
 		Run run = Start(server, "install", "--reset", "GAME_VERSION=3", "GAME_STANDIN_SECONDS=1");
@@ -108,7 +108,7 @@ public class LauncherTests : IDisposable
 	}
 
 	[Fact]
-	public void L4_RunningGameOrLauncherBlocksTheLaunch()
+	public void RunningGameOrLauncherBlocksTheLaunch()
 	{
 		PatchServer server = Server();
 		Run run = Start(server, "install", "--reset", "GAME_VERSION=3");
@@ -129,7 +129,7 @@ public class LauncherTests : IDisposable
 	}
 
 	[Fact]
-	public void L5_OptionsAndLanguageAreKeptAcrossRestarts()
+	public void OptionsAndLanguageAreKeptAcrossRestarts()
 	{
 		PatchServer server = Server();
 		Run run = Start(server, "install", "--reset", "GAME_VERSION=3");
@@ -157,7 +157,7 @@ public class LauncherTests : IDisposable
 	}
 
 	[Fact]
-	public void L6_ErrorPathsShowTheirMessageAndTheErrorPanelButtons()
+	public void ErrorPathsShowTheirMessageAndTheErrorPanelButtons()
 	{
 		PatchServer good = Server();
 		string install = Path.Combine(m_root, "install");
@@ -211,7 +211,7 @@ public class LauncherTests : IDisposable
 	}
 
 	[Fact]
-	public void L7_LauncherBuildTargetInstallsTheNewerLauncherAndStartsIt()
+	public void LauncherBuildTargetInstallsTheNewerLauncherAndStartsIt()
 	{
 		PatchServer server = Server();
 		Run run = Start(server, "install", "--reset", "BUILD_TARGET=StandaloneLinux64Patcher", "LAUNCHER_VERSION=145");
@@ -227,7 +227,7 @@ public class LauncherTests : IDisposable
 	}
 
 	[Fact]
-	public void L8_LinkButtonsOpenTheirAddresses()
+	public void LinkButtonsOpenTheirAddresses()
 	{
 		PatchServer server = Server();
 		Run run = Start(server, "install", "--reset", "GAME_VERSION=3");
@@ -249,7 +249,7 @@ public class LauncherTests : IDisposable
 	}
 
 	[Fact]
-	public void L9_QuitWhileApplyingAsksForConfirmation()
+	public void QuitWhileApplyingAsksForConfirmation()
 	{
 		PatchServer server = Server("--rate", "64");
 		Run run = Start(server, "install", "--reset");

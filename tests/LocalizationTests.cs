@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs B1 (localized text), B2 (serialized localized text) and B7 (tooltip texts). Each test runs
+/// Localized text, serialized localized text and tooltip texts. Each test runs
 /// with its own data folder whose Resources hold small Scripts and Assets documents.
 /// </summary>
 [Collection("Player")]
@@ -83,7 +83,7 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B1_LocStringShowsTheTranslationOfTheGameLanguage()
+    public void LocStringShowsTheTranslationOfTheGameLanguage()
     {
         LocString hello = new LocString(new LocId("aa000001"), "Hello world");
 
@@ -101,7 +101,7 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B1_LocStringFallsBackToItsOwnText()
+    public void LocStringFallsBackToItsOwnText()
     {
         UseLanguage(Language.German);
         // Not in the document, an empty translation, no id; a duplicate id keeps the first record.
@@ -121,7 +121,7 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B1_FormattedLocStringPicksPluralAndGenderForms()
+    public void FormattedLocStringPicksPluralAndGenderForms()
     {
         Assert.Equal("0 seconde", Seconds(Language.French, 0));
         Assert.Equal("Elle est partie.", FormattedLocString.Format(new LocString(new LocId("aa000004"), "{!0/He/She/It/} left."),
@@ -129,7 +129,7 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B1_PluralFormsFollowTheGameLanguage()
+    public void PluralFormsFollowTheGameLanguage()
     {
         Assert.Equal("1 second", Seconds(Language.English, 1));
         Assert.Equal("0 seconds", Seconds(Language.English, 0));
@@ -152,7 +152,7 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B1_GenderFormsAndMarkupRules()
+    public void GenderFormsAndMarkupRules()
     {
         UseLanguage(Language.English);
         CharName bob = new CharName { FirstName = "Bob", LastName = "Stone", Gender = CharacterGender.Male };
@@ -184,7 +184,7 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B1_LanguageExt()
+    public void LanguagesReadFromCodesAndNames()
     {
         Assert.Equal(Language.German, LanguageExt.GetLanguage("de"));
         Assert.Equal(Language.Russian, LanguageExt.GetLanguage("RUSSIAN"));
@@ -210,7 +210,7 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B2_SerializedLocStringSurvivesItsJsonRoundTripAndLocalizesById()
+    public void SerializedLocStringSurvivesItsJsonRoundTripAndLocalizesById()
     {
         UseLanguage(Language.German);
         SerializedLocString copy = RoundTrip(new SerializedLocString(new LocId("bb000001"), " Sword ", "a weapon", SerializedLocString.Mode.Localized));
@@ -225,7 +225,7 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B2_SerializedLocStringModesAndFallbacks()
+    public void SerializedLocStringModesAndFallbacks()
     {
         UseLanguage(Language.German);
         SerializedLocString kept = RoundTrip(new SerializedLocString(new LocId("bb000001"), "<3", null, SerializedLocString.Mode.DoNotLocalize));
@@ -258,14 +258,14 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B7_TooltipShowsSignedStat()
+    public void TooltipShowsSignedStat()
     {
         UseLanguage(Language.English);
         Assert.Equal("+5 Strength", TooltipHelper.GetStatTooltipText(5f, new NotLocalizedString("Strength"), NumberFormatting.Float, NumberSignOption.IncludeAlways).LocalizedText);
     }
 
     [Fact]
-    public void B7_NumbersSignsAndRanges()
+    public void NumbersSignsAndRanges()
     {
         UseLanguage(Language.English);
         Assert.Equal("-2.5", RangeText(-2.5f, -2.5f, NumberSignOption.IncludeIfNegative));
@@ -284,7 +284,7 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B7_DurationsTakeTheirPluralForm()
+    public void DurationsTakeTheirPluralForm()
     {
         UseLanguage(Language.English);
         Assert.Equal("1 second", TooltipHelper.GetDurationTooltipText(Range(1f, 1f, NumberSignOption.IncludeIfNegative)).LocalizedText);
@@ -301,7 +301,7 @@ public class LocalizationTests : IDisposable
     }
 
     [Fact]
-    public void B7_ColoursFollowTheValue()
+    public void ColoursFollowTheValue()
     {
         // The standard colours come from the GlobalFontSettings asset under Resources.
         FieldInfo cacheField = typeof(TextColorExt).GetField("m_encodedTextColors", BindingFlags.NonPublic | BindingFlags.Static);

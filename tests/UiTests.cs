@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job B8 (UI components on the engine and NGUI stand-ins) and the launcher scene of the start
+/// UI components on the engine and NGUI stand-ins, and the launcher scene of the start
 /// program.
 /// </summary>
 [Collection("Player")]
