@@ -51,7 +51,7 @@ public class LauncherTests : IDisposable
 	[Fact]
 	public void UpdatePatchesTheOlderGameToTheLatestVersion()
 	{
-		PatchServer server = Server("--rate", "8");
+		PatchServer server = Server("--rate", "32");
 		Run run = Start(server, "install", "--reset");
 		run.WaitFor(@"PatchInfoHeadline: Patching1");
 		run.WaitFor(@"Downloading patch 1 -> 3: \d+%");

@@ -265,11 +265,11 @@ public class PatchServer
 		for (int offset = 0; offset < length; offset += kChunk)
 		{
 			int chunk = Math.Min(kChunk, length - offset);
-			response.OutputStream.Write(file, (int)start + offset, chunk);
 			if (m_rateKBps > 0)
 			{
 				Thread.Sleep(chunk * 1000 / (m_rateKBps * 1024));
 			}
+			response.OutputStream.Write(file, (int)start + offset, chunk);
 		}
 		response.Close();
 	}
